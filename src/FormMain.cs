@@ -61,11 +61,10 @@ namespace TaskCleanerNS
 
         private void btnAuto_Click(object sender, EventArgs e)
         {
-            // FILE_NAME is relative, so it resolves against the current working directory, which
-            // may differ from the executable's folder.
-            if (File.Exists(FILE_NAME))
+            string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, FILE_NAME);
+            if (File.Exists(path))
             {
-                _sr = new StreamReader(FILE_NAME);
+                _sr = new StreamReader(path);
                 FillList();
                 KillProcesses();
             }
@@ -128,6 +127,7 @@ namespace TaskCleanerNS
         private void FillList()
         {
             string line = _sr.ReadToEnd();
+            _sr.Close();
             rtbProcessToKil.Text = line;
             // Splitting on '\n' only leaves '\r' on each name in CRLF files. A trailing newline
             // also yields one empty final entry, which is still checked and reported.

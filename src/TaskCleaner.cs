@@ -48,6 +48,10 @@ namespace TaskCleanerNS
                         {
                             pStatus = PStatus.Survivor;
                         }
+                        finally
+                        {
+                            item.Dispose();
+                        }
                     }
                 }
                 report.Add(new ProcessStatus() { ProcessName = proc, Status = pStatus});

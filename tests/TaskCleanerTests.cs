@@ -6,7 +6,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
-// The Auto test changes the working folder, and the window tests share one display.
+// The Auto test writes ProcessesToKill.txt beside the app, and the window tests share one display.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace TaskCleanerNS.Tests
@@ -52,23 +52,21 @@ namespace TaskCleanerNS.Tests
         }
 
         [Fact]
-        public void AutoReadsListFromWorkingFolderKillsAndLogs()
+        public void AutoReadsListBesideAppKillsAndLogs()
         {
-            string folder = NewFolder();
-            string before = Environment.CurrentDirectory;
-            Process own = StartOwnProcess(folder);
-            File.WriteAllText(Path.Combine(folder, "ProcessesToKill.txt"), NameOf(own) + "\ntcNoSuchProcess");
+            Process own = StartOwnProcess(NewFolder());
+            string list = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ProcessesToKill.txt");
+            File.WriteAllText(list, NameOf(own) + "\ntcNoSuchProcess");
             using (var form = new FormMain())
             {
                 form.Show();
-                Environment.CurrentDirectory = folder;
                 try
                 {
                     Field<Button>(form, "btnAuto").PerformClick();
                 }
                 finally
                 {
-                    Environment.CurrentDirectory = before;
+                    File.Delete(list);
                 }
                 Assert.True(own.WaitForExit(5000));
                 Assert.Contains(NameOf(own), Field<RichTextBox>(form, "rtbProcessToKil").Text);
