@@ -110,8 +110,7 @@ namespace TaskCleanerNS
         /// </summary>
         private IEnumerable<ProcessStatus> ProcessFilter(List<ProcessStatus> list, PStatus pStatus)
         {
-            var filtered = list.Where(process => process.Status == pStatus);
-            return filtered;
+            return list.Where(process => process.Status == pStatus);
         }
 
         private void AddToReport(StringBuilder sb, IEnumerable<ProcessStatus> list, string header)
