@@ -125,12 +125,12 @@ namespace TaskCleanerNS
 
         private void FillList()
         {
-            string line = _sr.ReadToEnd();
+            string text = _sr.ReadToEnd();
             _sr.Close();
-            rtbProcessToKil.Text = line;
+            rtbProcessToKil.Text = text;
             // Splitting on '\n' only leaves '\r' on each name in CRLF files. A trailing newline
             // also yields one empty final entry, which is still checked and reported.
-            processes = line.Split('\n');
+            processes = text.Split('\n');
         }
 
         private void SetIcon()
